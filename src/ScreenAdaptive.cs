@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ScreenAdaptive : MonoBehaviour
+{
+	void Awake()
+	{
+	}
+}
