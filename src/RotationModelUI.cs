@@ -189,6 +189,13 @@ public class RotationModelUI : UIWindow
             ScrollGunLun1.SetDragEvent(UpDateTouchCircle);
             ImageGunLun1 = tGunLun1.Find("Image").gameObject;
 
+            // Holding the repeat button spins the model about z (OnGunLunRight).
+            Transform tGunLunRight = transform.Find("GunLunRight");
+            if (tGunLunRight)
+            {
+                tGunLunRight.GetComponent<ReaptButton>().SetReaptClickEvent(OnGunLunRight);
+            }
+
             m_GuanKaDianRoot = transform.Find("GuankadianRoot");
             m_yun = transform.Find("yun").gameObject;
             m_yun.SetActive(false);

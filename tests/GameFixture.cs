@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game afresh for each test: the scene built as the example builds it, the repository's
+/// Assets as data and a new save folder.
+/// </summary>
+public abstract class GameFixture : IDisposable
+{
+    protected readonly string SaveDir = Path.Combine(Path.GetTempPath(), "game-save-" + Guid.NewGuid().ToString("N"));
+
+    protected static string AssetsDir
+    {
+        get
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "Assets"))) dir = Path.GetDirectoryName(dir);
+            return Path.Combine(dir, "Assets");
+        }
+    }
+
+    protected GameFixture()
+    {
+        EngineHost.Reset();
+        EngineHost.Configure(AssetsDir, SaveDir);
+    }
+
+    /// <summary>Builds the scene and runs frames until the config is loaded.</summary>
+    protected void Start()
+    {
+        Program.BuildScene();
+        for (int i = 0; i < 600 && !DataPool.Instance.bLoadOk; i++) EngineHost.Frame();
+        Assert.True(DataPool.Instance.bLoadOk);
+    }
+
+    /// <summary>Restarts the game on the same save folder, as a player quitting and starting again.</summary>
+    protected void Restart()
+    {
+        EngineHost.Reset();
+        EngineHost.Configure(AssetsDir, SaveDir);
+        Start();
+    }
+
+    protected static string Do(string command)
+    {
+        return Program.Run(command.Split(' '));
+    }
+
+    protected static GameObject Find(string path)
+    {
+        return EngineHost.Find(path);
+    }
+
+    protected static T Get<T>(string path) where T : class
+    {
+        GameObject go = EngineHost.Find(path);
+        Assert.True(go != null, "not shown: " + path);
+        return go.GetComponent<T>();
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        if (Directory.Exists(SaveDir)) Directory.Delete(SaveDir, true);
+    }
+}
