@@ -127,10 +127,10 @@ namespace UnityEngine
                 double m11 = 1 - 2 * (x * x + z * z);
                 double m00 = 1 - 2 * (y * y + z * z);
                 double m20 = 2 * (x * z - w * y);
-                double sx = Math.Max(-1.0, Math.Min(1.0, -m12));
-                double ex = Math.Asin(sx);
+                double cx = Math.Sqrt(m10 * m10 + m11 * m11);
+                double ex = Math.Atan2(-m12, cx);
                 double ey, ez;
-                if (Math.Abs(sx) < 0.99999)
+                if (cx > 1e-3)
                 {
                     ey = Math.Atan2(m02, m22);
                     ez = Math.Atan2(m10, m11);
