@@ -110,7 +110,7 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, string> kv in s_Values) sb.Append(kv.Key).Append('\t').Append(kv.Value).Append('\n');
             Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(s_LoadedFrom, sb.ToString(), Encoding.UTF8);
+            File.WriteAllText(s_LoadedFrom, sb.ToString(), new UTF8Encoding(false));
         }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
