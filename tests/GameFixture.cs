@@ -45,6 +45,16 @@ public abstract class GameFixture : IDisposable
         Start();
     }
 
+    /// <summary>From the start screen: the chapter map, the level's intro, then its play screen.</summary>
+    protected static void OpenLevel(int level)
+    {
+        Do("click btn_changchen");
+        Do("click Chanllenge_" + level);
+        EngineHost.Run(3);
+        Do("click StartPlay");
+        EngineHost.Run(1.5f);
+    }
+
     protected static string Do(string command)
     {
         return Program.Run(command.Split(' '));

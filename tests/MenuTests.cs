@@ -8,15 +8,6 @@ using Xunit;
 /// <summary>Jobs 9 to 17: settings, help, credits, message box, back, saved progress, audio, the pose tool and the public calls.</summary>
 public class MenuTests : GameFixture
 {
-    void OpenPlay()
-    {
-        Do("click btn_changchen");
-        Do("click Chanllenge_0");
-        EngineHost.Run(3);
-        Do("click StartPlay");
-        EngineHost.Run(1.5f);
-    }
-
     [Fact]
     public void SettingsApplyToPlayAndAudioAndAreSaved()
     {
@@ -37,7 +28,7 @@ public class MenuTests : GameFixture
         Do("click Close");
         Assert.Null(Find("GameSetting(Clone)"));
 
-        OpenPlay();
+        OpenLevel(0);
         Assert.NotNull(Find("ForTest"));
         Assert.NotNull(Find("gunlun1/Image"));
         Assert.NotNull(Find("Scroll/Image"));
@@ -224,7 +215,7 @@ public class MenuTests : GameFixture
         EngineHost.Configure(data, SaveDir);
         Start();
         DataPool.Instance.bDebugMode = true;
-        OpenPlay();
+        OpenLevel(0);
         string saved = Path.Combine(data, "StreamingAssets", "Windows", "Test.xml");
         Do("set Dropdown 2");
         Do("click ShouJi");

@@ -21,15 +21,6 @@ public class PlayTests : GameFixture
 
     static int Step { get { return Field<int>(Play, "m_nCurStep"); } }
 
-    void OpenLevel(int level)
-    {
-        Do("click btn_changchen");
-        Do("click Chanllenge_" + level);
-        EngineHost.Run(3);
-        Do("click StartPlay");
-        EngineHost.Run(1.5f);
-    }
-
     /// <summary>Drags the model onto the target: a tilt from the start pose (270, 0, 0), then a turn.</summary>
     static void DragOntoTarget(string model)
     {
