@@ -53,7 +53,8 @@ namespace UnityEngine
             foreach (GameObject go in Engine.LiveObjects())
             {
                 if (go.m_Destroyed || !go.activeInHierarchy) continue;
-                if (go.name == path || PathOf(go) == path || PathOf(go).EndsWith("/" + path)) return go;
+                string full = PathOf(go);
+                if (go.name == path || full == path || full.EndsWith("/" + path)) return go;
             }
             return null;
         }
