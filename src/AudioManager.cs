@@ -11,10 +11,9 @@ public class AudioManager : UnitySingleton<AudioManager>, IManager
     public bool Init()
     {
         DontDestroyOnLoad(this);
-        // GameObject.Find returns null if the object is missing, so .transform would throw before
-        // the null check below is reached.
-        source_bk = GameObject.Find("Audio_BK").transform.GetComponent<AudioSource>();
-        source_golbal = GameObject.Find("Audio_Global").transform.GetComponent<AudioSource>();
+        // GameObject.Find returns null if the object is missing; that counts as a missing source.
+        source_bk = GameObject.Find("Audio_BK")?.GetComponent<AudioSource>();
+        source_golbal = GameObject.Find("Audio_Global")?.GetComponent<AudioSource>();
         if (source_bk == null || source_golbal == null)
         {
             return false;

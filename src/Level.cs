@@ -173,9 +173,12 @@ public class Level : UIWindow
             int nGoldCount = DataPool.Instance.GetMainPlayer().GetCupTypeCount(DataPool.Instance.m_nCurChapter, CupType.GoldCup);
             int nCopperCount = DataPool.Instance.GetMainPlayer().GetCupTypeCount(DataPool.Instance.m_nCurChapter, CupType.SliverCup);
             int nSliverCount = DataPool.Instance.GetMainPlayer().GetCupTypeCount(DataPool.Instance.m_nCurChapter, CupType.CopperCup);
-            m_GoldText.text = nGoldCount + string.Empty;
-            m_SliverText.text = nCopperCount + string.Empty;
-            m_CopperText.text = nSliverCount + string.Empty;
+            if (m_GoldText != null)
+            {
+                m_GoldText.text = nGoldCount + string.Empty;
+                m_SliverText.text = nCopperCount + string.Empty;
+                m_CopperText.text = nSliverCount + string.Empty;
+            }
 
 
 
@@ -185,7 +188,10 @@ public class Level : UIWindow
             }
             // Resets the blur raised when a level was chosen, so returning to the map shows it
             // sharp.
-            m_BackMat.SetFloat("_Size", 0f);
+            if (m_BackMat != null)
+            {
+                m_BackMat.SetFloat("_Size", 0f);
+            }
 
             ShowAllNpc(true);
 

@@ -35,8 +35,8 @@ public class Levels : UIWindow {
     public void ShowCurChapter()
     {
         string szLevelName = "level_";
-        // Always opens "level_0" as a child of this window, whatever chapter is current.
-        m_nCurLevels = 0;
+        // Opens the current chapter's list, "level_" + chapter, as a child of this window.
+        m_nCurLevels = UnitySingleton<DataPool>.Instance.m_nCurChapter;
         szLevelName += m_nCurLevels;
         UnitySingleton<UIManager>.Instance.ShowUI(szLevelName, transform);
     }

@@ -51,6 +51,7 @@ public class MyText : Text
             if (nIndex != 0)
             {
                 m_Text = UnitySingleton<DataPool>.Instance.GetString(nIndex, new object[0]);
+                SetVerticesDirty();
             }
         }
     }

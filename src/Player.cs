@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -74,7 +75,7 @@ public class Player
             {
                 string szKey = string.Format("Level_{0}_{1}", i, j);
                 LevelMyData ld = new LevelMyData();
-                if (PlayerPrefs.HasKey(PlayerCurLevel))
+                if (PlayerPrefs.HasKey(szKey))
                 {
                     ld.SetData(PlayerPrefs.GetString(szKey));
                 }
@@ -434,8 +435,8 @@ public class LevelMyData
     //得到过某关的数据
     public string GetData()
     {
-        // Stored as "time,unlock", for example "30,True".
-        string szData = string.Format("{0},{1}", m_fPassTime, m_bUnLock);
+        // Stored as "time,unlock", for example "30.5,True", whatever the device's number format.
+        string szData = string.Format(CultureInfo.InvariantCulture, "{0},{1}", m_fPassTime, m_bUnLock);
         return szData;
     }
 
@@ -451,7 +452,7 @@ public class LevelMyData
 
         // A value that fails to parse becomes 0 or false, because TryParse writes the default to
         // its out value on failure.
-        float.TryParse(szAllValue[0], out m_fPassTime);
+        float.TryParse(szAllValue[0], NumberStyles.Float, CultureInfo.InvariantCulture, out m_fPassTime);
         bool.TryParse(szAllValue[1], out m_bUnLock);
     }
 

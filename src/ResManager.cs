@@ -144,6 +144,7 @@ public class ResManager : UnitySingleton<ResManager>, IManager
             if (onlineManisest != null)
             {
                 Debug.LogError("Manifest Load Error:" + onlineManisest.error);
+                onlineManisest.Dispose();
             }
             yield break;
         }
@@ -199,6 +200,11 @@ public class ResManager : UnitySingleton<ResManager>, IManager
         string[] AssetBundles = ResManifest.GetAllAssetBundles();
         string szPath = GetReouceRoot();
         nAllResCount = AssetBundles.Length;
+        // With no bundles listed there is nothing to wait for.
+        if (nAllResCount == 0)
+        {
+            bLoadFinsh = true;
+        }
         // Each bundle becomes its own task. TaskManager starts at most one waiting task per frame.
         for (int i = 0; i < AssetBundles.Length; i++)
         {
@@ -234,6 +240,7 @@ public class ResManager : UnitySingleton<ResManager>, IManager
             if (onlineRes != null)
             {
                 szError += onlineRes.error;
+                onlineRes.Dispose();
             }
             else
             {
@@ -249,6 +256,7 @@ public class ResManager : UnitySingleton<ResManager>, IManager
         if (abRes == null)
         {
             Debug.LogError("fun LoadRes Error : Asset Buldle is null");
+            onlineRes.Dispose();
 			nResLoadError++;
             CalacLoadCount();
             yield break;

@@ -447,7 +447,12 @@ public class RotationModelUI : UIWindow
     //重来
     public void ReStartClick()
     {
-        
+        // Like the other buttons, restart waits for the snap animation, which ends by advancing a
+        // stage.
+        if( bNextAnimation )
+        {
+            return;
+        }
         bStart = false;
         StartGame();
     }
@@ -490,8 +495,8 @@ public class RotationModelUI : UIWindow
     //切换角度
     public void ChangeTarget( int nIndex )
     {
-        // The upper bound allows index StepCount. The pool holds StepCount + 1 poses, and that
-        // last, spare one is the one the change-target booster swaps to.
+        // The upper bound allows index StepCount. The pool holds StepCount + 1 poses when the level
+        // has a spare, and that last one is the one the change-target booster swaps to.
         if( nIndex < 0 || nIndex > m_CurData.StepCount )
         {
             return;
@@ -533,7 +538,8 @@ public class RotationModelUI : UIWindow
         {
             return;
         }
-        if (m_nCurStep >= m_CurData.StepCount)
+        // Without a spare pose in the pool there is nothing to change to, and the item is kept.
+        if (m_nCurStep >= m_CurData.StepCount || m_TargetPool.Count <= m_CurData.StepCount)
         {
             return;
         }
@@ -875,6 +881,7 @@ public class RotationModelUI : UIWindow
             OnSucess();
 
             HideModel();
+            return;
         }
         // A matched pose only starts the animation. The step advances when that animation ends.
         if( CheckStep()  )
@@ -999,15 +1006,15 @@ public class RotationModelUI : UIWindow
         }
         m_nCurStep = 0;
         // Builds StepCount + 1 distinct targets, compared by reference. The extra one is the spare
-        // used by the change-target booster.
+        // used by the change-target booster; a list of exactly StepCount entries gives no spare.
         if( data.StepCount > 0 && data.m_TargetList.Count >= data.StepCount  )
         {
             int nCount = 0;
             m_TargetPool.Clear();
-            while( m_TargetPool.Count <= data.StepCount )
+            while( m_TargetPool.Count <= data.StepCount && m_TargetPool.Count < data.m_TargetList.Count )
             {
-                // Gives up after 20000 draws and leaves the pool shorter. This happens when the
-                // list has too few distinct entries.
+                // Gives up after 20000 draws and leaves the pool shorter, should the random draws
+                // keep missing the entries not yet taken.
                 if( nCount > 20000 )
                 {
                     return;

@@ -250,6 +250,13 @@ public class UIManager : UnitySingleton<UIManager>, IManager
             CloseUI(szName);
 
             m_WindowList.Remove(szName);
+            // The back list and the current name must not keep the destroyed window; the last
+            // window left in the list becomes the current one.
+            m_ShowList.RemoveAll(ui => ui == windows);
+            if (m_CurShowName == szName)
+            {
+                m_CurShowName = m_ShowList.Count > 0 ? m_ShowList[m_ShowList.Count - 1].GetName() : null;
+            }
 
             DestroyImmediate(windows.gameObject);
         }

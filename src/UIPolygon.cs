@@ -29,7 +29,8 @@ public class UIPolygon : Image
     public override bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
     {
         // Only points inside the collider in world space count as hits, so clicks outside the
-        // polygon pass through.
-        return polygon.OverlapPoint(eventCamera.ScreenToWorldPoint(screenPoint));
+        // polygon pass through. On an overlay canvas there is no camera and screen points are
+        // world points.
+        return polygon.OverlapPoint(eventCamera != null ? eventCamera.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint);
     }
 }

@@ -29,6 +29,7 @@ namespace UnityEngine
             s_Live.Clear();
             s_Coroutines.Clear();
             s_DestroyQueue.Clear();
+            UI.Graphic.s_Dirty.Clear();
             s_Frame = 0;
         }
 
@@ -95,7 +96,7 @@ namespace UnityEngine
             return !c.m_Destroyed && c.m_Awoken && c.m_GameObject.m_Live && c.m_GameObject.activeInHierarchy;
         }
 
-        /// <summary>One frame: Start where due, FixedUpdate, Update, coroutines, then the destroys of the frame.</summary>
+        /// <summary>One frame: Start where due, FixedUpdate, Update, coroutines, the UI rebuild, then the destroys of the frame.</summary>
         internal static void Step()
         {
             s_Frame++;
@@ -128,6 +129,7 @@ namespace UnityEngine
                 else if (Ready(co)) Advance(co);
             }
             s_Coroutines.RemoveAll(co => co.m_Done);
+            UI.Graphic.RebuildDirty();
             Input.s_Down.Clear();
             Object[] doomed = s_DestroyQueue.ToArray();
             s_DestroyQueue.Clear();

@@ -163,7 +163,7 @@ namespace UnityEngine
                 switch (c)
                 {
                     case Text text:
-                        sb.Append(" \"").Append(text.text).Append('"');
+                        sb.Append(" \"").Append(text.m_Drawn).Append('"');
                         break;
                     case Image image:
                         if (image.sprite != null) sb.Append(" sprite=").Append(image.sprite.name);

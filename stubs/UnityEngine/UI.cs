@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine: the event-system types and the UI components the game uses.
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -78,6 +79,8 @@ namespace UnityEngine.UI
 
     public class Graphic : UIBehaviour
     {
+        internal static readonly List<Graphic> s_Dirty = new List<Graphic>();
+
         internal float m_Alpha = 1f;
 
         public virtual Material material { get; set; }
@@ -86,7 +89,18 @@ namespace UnityEngine.UI
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { m_Alpha = alpha; }
 
-        public virtual void SetVerticesDirty() { }
+        protected override void OnEnable() { SetVerticesDirty(); }
+
+        /// <summary>Queues the graphic for the rebuild at the end of the frame, as Unity's canvas update does.</summary>
+        public virtual void SetVerticesDirty() { if (!s_Dirty.Contains(this)) s_Dirty.Add(this); }
+
+        internal virtual void Rebuild() { }
+
+        internal static void RebuildDirty()
+        {
+            foreach (Graphic g in s_Dirty) g.Rebuild();
+            s_Dirty.Clear();
+        }
 
         protected virtual void OnPopulateMesh(VertexHelper vh) { }
     }
@@ -105,6 +119,11 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         protected string m_Text = string.Empty;
+
+        /// <summary>The text as last drawn: the value at the last rebuild.</summary>
+        internal string m_Drawn = string.Empty;
+
+        internal override void Rebuild() { m_Drawn = m_Text; }
 
         public virtual string text
         {
