@@ -45,6 +45,29 @@ public abstract class GameFixture : IDisposable
         Start();
     }
 
+    static void CopyDir(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+        foreach (string d in Directory.GetDirectories(from)) CopyDir(d, Path.Combine(to, Path.GetFileName(d)));
+    }
+
+    /// <summary>Runs the game on a copy of Assets in the save folder, with each (file, old, new) text replaced; returns the copy.</summary>
+    protected string CopyAssets(params (string file, string oldText, string newText)[] edits)
+    {
+        string data = Path.Combine(SaveDir, "Assets");
+        CopyDir(AssetsDir, data);
+        foreach ((string file, string oldText, string newText) in edits)
+        {
+            string path = Path.Combine(data, "StreamingAssets", "Windows", file);
+            string text = File.ReadAllText(path);
+            Assert.Contains(oldText, text);
+            File.WriteAllText(path, text.Replace(oldText, newText));
+        }
+        EngineHost.Configure(data, SaveDir);
+        return data;
+    }
+
     /// <summary>From the start screen: the chapter map, the level's intro, then its play screen.</summary>
     protected static void OpenLevel(int level)
     {

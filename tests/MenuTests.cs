@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -179,6 +180,23 @@ public class MenuTests : GameFixture
         Assert.Equal(30f, player.GetLevelScore(0, 0));
         Assert.Equal(3, player.GetItemCount("ChangeShade"));
         Assert.Equal(5, player.GetItemCount("TimeAdd"));
+
+        // A device whose numbers use a decimal comma reads back the same fractional time and unlock.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        try
+        {
+            CultureInfo.CurrentCulture = comma;
+            player.SetLevelpassTime(0, 1, 20.5f);
+            Restart();
+            Assert.Equal(20.5f, DataPool.Instance.GetMainPlayer().GetLevelScore(0, 1));
+            Assert.True(DataPool.Instance.GetMainPlayer().GetLevelUnLock(0, 1));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -200,19 +218,10 @@ public class MenuTests : GameFixture
         Assert.True(effects.isPlaying);
     }
 
-    static void CopyDir(string from, string to)
-    {
-        Directory.CreateDirectory(to);
-        foreach (string f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
-        foreach (string d in Directory.GetDirectories(from)) CopyDir(d, Path.Combine(to, Path.GetFileName(d)));
-    }
-
     [Fact]
     public void PoseToolSavesTheModelPoseOnlyInTheEditor()
     {
-        string data = Path.Combine(SaveDir, "Assets");
-        CopyDir(AssetsDir, data);
-        EngineHost.Configure(data, SaveDir);
+        string data = CopyAssets();
         Start();
         DataPool.Instance.bDebugMode = true;
         OpenLevel(0);
@@ -251,6 +260,10 @@ public class MenuTests : GameFixture
         Assert.False(help);
         Do("click btn_help");
         Assert.NotNull(Find("Help(Clone)"));
+        UIManager.Instance.DestoryUI("Help");
+        Do("key Escape");
+        Assert.NotNull(Find("Loading(Clone)"));
+        Assert.Empty(EngineHost.Errors);
 
         UIManager.Instance.OnDecideQuit();
         Assert.True(EngineHost.QuitRequested);

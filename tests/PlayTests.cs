@@ -50,6 +50,18 @@ public class PlayTests : GameFixture
     }
 
     [Fact]
+    public void MapWithoutCupsOrBlurPanelStillShowsWhole()
+    {
+        CopyAssets(("ui/level_0.prefab", "<GameObject name=\"Cups\"", "<GameObject name=\"NoCups\""),
+            ("ui/level_0.prefab", "GrabPassBlurPanel", "NoBlurPanel"));
+        Start();
+        Do("click btn_changchen");
+        Assert.NotNull(Find("npc_1"));
+        Assert.NotNull(Find("ModelUI/Button"));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
     public void MapNpcsWalkJumpAndDrift()
     {
         Start();
@@ -64,6 +76,10 @@ public class PlayTests : GameFixture
         Assert.True(Find("npc_3").transform.localPosition.y > drifterY);
 
         Assert.StartsWith("the click passed", Do("click npc_2 100 100"));
+        // On an overlay canvas the event system passes no camera: screen points are world points.
+        UIPolygon frog = Get<UIPolygon>("npc_2");
+        Assert.True(frog.IsRaycastLocationValid(frog.transform.position, null));
+        Assert.False(frog.IsRaycastLocationValid(frog.transform.position + new Vector3(100, 0, 0), null));
         Assert.Null(Find("qingwa_down(Clone)"));
         Do("click npc_2 890 360");
         EngineHost.Run(0.2f);
@@ -182,6 +198,19 @@ public class PlayTests : GameFixture
         Assert.Equal("daoju_huantouyin", Get<AudioSource>("Audio_Global").clip.name);
         Assert.Equal("4", Get<Text>("resetButton/count/Text").text);
         Assert.NotNull(Find("huice_tan"));
+    }
+
+    [Fact]
+    public void ChangeTargetKeepsTheItemWhenTheLevelHasNoSpareTarget()
+    {
+        CopyAssets(("xml/LevelData.xml", "<Target x=\"40\" y=\"300\" z=\"0\"/>\n      <Target x=\"310\" y=\"150\" z=\"0\"/>", ""));
+        Start();
+        OpenLevel(0);
+        Assert.Equal(3, Field<List<TargetRotation>>(Play, "m_TargetPool").Count);
+        Do("click resetButton");
+        Assert.Equal("5", Get<Text>("resetButton/count/Text").text);
+        Assert.Equal(5, DataPool.Instance.GetMainPlayer().GetItemCount("ChangeShade"));
+        Assert.Empty(EngineHost.Errors);
     }
 
     [Fact]

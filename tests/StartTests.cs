@@ -32,6 +32,7 @@ public class StartTests : GameFixture
         Assert.Null(Find("GameSetting(Clone)"));
         Assert.Null(Find("Help(Clone)"));
         EngineHost.Run(3);
+        Assert.Contains("Text \"开始游戏\"", Do("look"));
         Do("click btn_changchen");
         Assert.NotNull(Find("Levels(Clone)/level_0(Clone)"));
         Assert.Null(Find("StarUI(Clone)"));
