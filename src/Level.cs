@@ -168,16 +168,14 @@ public class Level : UIWindow
             }
 
 
-            // Variable names are swapped against cup types, yet each text still receives its
-            // matching cup: gold, silver, copper.
             int nGoldCount = DataPool.Instance.GetMainPlayer().GetCupTypeCount(DataPool.Instance.m_nCurChapter, CupType.GoldCup);
-            int nCopperCount = DataPool.Instance.GetMainPlayer().GetCupTypeCount(DataPool.Instance.m_nCurChapter, CupType.SliverCup);
-            int nSliverCount = DataPool.Instance.GetMainPlayer().GetCupTypeCount(DataPool.Instance.m_nCurChapter, CupType.CopperCup);
+            int nSliverCount = DataPool.Instance.GetMainPlayer().GetCupTypeCount(DataPool.Instance.m_nCurChapter, CupType.SliverCup);
+            int nCopperCount = DataPool.Instance.GetMainPlayer().GetCupTypeCount(DataPool.Instance.m_nCurChapter, CupType.CopperCup);
             if (m_GoldText != null)
             {
                 m_GoldText.text = nGoldCount + string.Empty;
-                m_SliverText.text = nCopperCount + string.Empty;
-                m_CopperText.text = nSliverCount + string.Empty;
+                m_SliverText.text = nSliverCount + string.Empty;
+                m_CopperText.text = nCopperCount + string.Empty;
             }
 
 
