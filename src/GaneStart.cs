@@ -92,9 +92,9 @@ public class GaneStart : MonoBehaviour {
         Prefab.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
         Prefab.transform.localRotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, 0.0f));
 
-        UIWindow loading = Prefab.GetComponent<UIWindow>();
-        loading.Init("StarUI");
-        UnitySingleton<UIManager>.Instance.ShowUI(loading); 
+        UIWindow startUI = Prefab.GetComponent<UIWindow>();
+        startUI.Init("StarUI");
+        UnitySingleton<UIManager>.Instance.ShowUI(startUI); 
     }
 
     private bool IsAllInit()

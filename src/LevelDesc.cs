@@ -90,8 +90,7 @@ public class LevelDesc : UIWindow {
             Texture2D Tex = UnitySingleton<ResManager>.Instance.LoadTexture(data.LevelDescription);
             if (Tex != null)
             {
-                Sprite temp = Sprite.Create(Tex, new Rect(0, 0, Tex.width, Tex.height), new Vector2(0.5f, 0.5f));
-                m_TextTextrure.GetComponent<Image>().sprite = temp;
+                m_TextTextrure.GetComponent<Image>().sprite = Sprite.Create(Tex, new Rect(0, 0, Tex.width, Tex.height), new Vector2(0.5f, 0.5f));
             }
             // Reset after loading the sprite so the image starts back at its captured position,
             // which RunAni then holds in place.

@@ -125,8 +125,7 @@ public class LevelSucess : UIWindow {
         Texture2D Tex = UnitySingleton<ResManager>.Instance.LoadTexture(szImage);
         if (Tex != null)
         {
-            Sprite temp = Sprite.Create(Tex, new Rect(0, 0, Tex.width, Tex.height), new Vector2(0.5f, 0.5f));
-            m_Jiangbei.transform.GetComponent<UnityEngine.UI.Image>().sprite = temp;
+            m_Jiangbei.transform.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(Tex, new Rect(0, 0, Tex.width, Tex.height), new Vector2(0.5f, 0.5f));
         }
         bool bStop = false;
         m_Jiangbei.SetActive(true);

@@ -362,13 +362,13 @@ public class ChapterMyData
     /// <summary>
     /// Slot 0 is the best tier, slot 2 the lowest.
     /// </summary>
-    private int[] m_CupTypeCount = new int[3]; //本章节金木水火杯的所获得的数量
+    private int[] m_CupTypeCount = new int[(int)CupType.CupMax]; //本章节金木水火杯的所获得的数量
 
 
     public ChapterMyData()
     {
         m_AllLevelData = new Dictionary<int, LevelMyData>();
-        m_CupTypeCount = new int[3];
+        m_CupTypeCount = new int[(int)CupType.CupMax];
         m_nChapterId = 0;
     }
 

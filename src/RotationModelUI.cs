@@ -382,8 +382,7 @@ public class RotationModelUI : UIWindow
         // level are just hidden below.
         while (m_GuankaDianLists.Count < nCount)
         {
-            GameObject tObject; 
-            tObject = UnitySingleton<ResManager>.Instance.LoadUI("guankadian");
+            GameObject tObject = UnitySingleton<ResManager>.Instance.LoadUI("guankadian");
             tObject = GameObject.Instantiate(tObject);
             tObject.SetActive(false);
             tObject.transform.SetParent(m_GuanKaDianRoot, false);
@@ -589,8 +588,6 @@ public class RotationModelUI : UIWindow
         {
             return;
         }
-        Vector2 ScoIner = eventData.delta;
-
         // The touch is projected onto a circle around the screen centre whose radius is 5/9 of
         // half the screen width (300 px on a 1080-wide screen). The drag's component along the
         // circle's tangent becomes a z-spin, clockwise or anticlockwise by side.
@@ -693,11 +690,11 @@ public class RotationModelUI : UIWindow
         {
             return;
         }
-		Vector2 ScoIner = eventData.delta;
+		Vector2 vDelta = eventData.delta;
     
         // Vertical drag tilts about x, and horizontal drag turns about y. m_TestX sets the pixels
         // per degree, and a larger value turns the model less.
-        m_curModel.transform.localRotation = Quaternion.Euler(new Vector3( -( ScoIner.y / UnitySingleton<DataPool>.Instance.m_TestX ), -( ScoIner.x / UnitySingleton<DataPool>.Instance.m_TestX ) , 0))
+        m_curModel.transform.localRotation = Quaternion.Euler(new Vector3( -( vDelta.y / UnitySingleton<DataPool>.Instance.m_TestX ), -( vDelta.x / UnitySingleton<DataPool>.Instance.m_TestX ) , 0))
                 * m_curModel.transform.localRotation;
     }
     
@@ -720,8 +717,8 @@ public class RotationModelUI : UIWindow
             return;
         }
         // Spin is 50 degrees per second of press time, applied about the local z axis.
-        float fconst = fClickTime * 50;
-        m_curModel.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, fconst))
+        float fAngle = fClickTime * 50;
+        m_curModel.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, fAngle))
                 * m_curModel.transform.localRotation;
     }
 
@@ -759,7 +756,7 @@ public class RotationModelUI : UIWindow
     float Conver360( float fVar )
     {
         int intRes = (int)fVar;
-        fVar = (float)intRes;
+        fVar = intRes;
         if( fVar >= 360 )
         {
             fVar %= 360;
@@ -769,7 +766,7 @@ public class RotationModelUI : UIWindow
             if( fVar < -360 )
             {
                 float flt = 0 - fVar;   
-                fVar = 0 - (float)(flt%360);
+                fVar = 0 - flt%360;
             }
             fVar += 360;
         }
@@ -806,12 +803,12 @@ public class RotationModelUI : UIWindow
         }
         
         //each step
-        Vector3 what = m_ModelBG.transform.localRotation.eulerAngles;
+        Vector3 vTarget = m_ModelBG.transform.localRotation.eulerAngles;
 
         //容错校验        
-        float x = abs(Conver360(m_curModel.transform.localEulerAngles.x) - Conver360(what.x));
-        float y = abs(Conver360(m_curModel.transform.localEulerAngles.y) - Conver360(what.y));
-        float z = abs(Conver360(m_curModel.transform.localEulerAngles.z) - Conver360(what.z));
+        float x = abs(Conver360(m_curModel.transform.localEulerAngles.x) - Conver360(vTarget.x));
+        float y = abs(Conver360(m_curModel.transform.localEulerAngles.y) - Conver360(vTarget.y));
+        float z = abs(Conver360(m_curModel.transform.localEulerAngles.z) - Conver360(vTarget.z));
 
         if (x <= UnitySingleton<DataPool>.Instance.m_TestY || abs(x-360) < UnitySingleton<DataPool>.Instance.m_TestY)
         {
