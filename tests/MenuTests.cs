@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 9 to 17: settings, help, credits, message box, back, saved progress, audio, the pose tool and the public calls.</summary>
+/// <summary>Settings, help, credits, message box, back, saved progress, audio, the pose tool and the public calls.</summary>
 public class MenuTests : GameFixture
 {
     [Fact]

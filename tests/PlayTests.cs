@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 3 to 8: the chapter map, the intro, play, boosters, win and time-out.</summary>
+/// <summary>The chapter map, the intro, play, boosters, win and time-out.</summary>
 public class PlayTests : GameFixture
 {
     static T Field<T>(object o, string name)

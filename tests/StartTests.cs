@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1 and 2: the start, and the start menu.</summary>
+/// <summary>The start and the start menu.</summary>
 public class StartTests : GameFixture
 {
     [Fact]
